@@ -1,0 +1,6 @@
+namespace Privivio.Storage
+{
+    public interface IStorageInfo
+    {
+    }
+}
