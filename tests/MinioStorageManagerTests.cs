@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Threading.Tasks;
 
+using Minio.Exceptions;
 using Xunit;
 
 namespace Privivio.Storage.Minio.Tests
@@ -68,6 +69,16 @@ namespace Privivio.Storage.Minio.Tests
             await manager.DeleteFile(id);
 
             Assert.False(await manager.IsFileExists(id));
+        }
+
+        [Fact]
+        public async Task MissingBucketIsReported()
+        {
+            MinioStorageManager<TestStorageInfo> missing = Manager("missing-bucket");
+
+            await Assert.ThrowsAsync<BucketNotFoundException>(() => missing.ReadFile(id));
+            await Assert.ThrowsAsync<BucketNotFoundException>(() => missing.WriteFile(id, new MemoryStream(Content)));
+            Assert.False(await missing.IsFileExists(id));
         }
     }
 }

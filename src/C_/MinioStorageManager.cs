@@ -118,7 +118,7 @@ namespace Privivio.Storage.Minio
             bea.WithBucket(storageInfo.Bucket);
             if (!await client.BucketExistsAsync(bea))
             {
-                throw new BucketNotFoundException(storageInfo.Bucket, "");
+                throw new BucketNotFoundException(storageInfo.Bucket, "Bucket not found.");
             }
         }
     }
