@@ -114,9 +114,9 @@ namespace Privivio.Storage.Minio
 
         static async Task CheckIfBucketExist(MinioStorageInfo storageInfo, MinioClient client)
         {
-            BucketExistsArgs bea = new BucketExistsArgs();
-            bea.WithBucket(storageInfo.Bucket);
-            if (!await client.BucketExistsAsync(bea))
+            BucketExistsArgs bucketExistsArgs = new BucketExistsArgs();
+            bucketExistsArgs.WithBucket(storageInfo.Bucket);
+            if (!await client.BucketExistsAsync(bucketExistsArgs))
             {
                 throw new BucketNotFoundException(storageInfo.Bucket, "Bucket not found.");
             }
